@@ -7,6 +7,7 @@ using System.Reflection;
 using BepInEx;
 using UnityEngine;
 using UnityEngine.InputSystem;
+using UnityEngine.UI;
 
 InputSystem.AddDevice<Gamepad>();
 InputSystem.AddDevice<Gamepad>();
@@ -47,6 +48,29 @@ while ((line = Console.ReadLine()) != null)
         case "reset": Screens.ResetInput(); break;
         case "host": Screens.OpenHost(arg ?? "HOST GAME"); break;
         case "back": Screens.CloseHost(); break;
+        case "click":
+            // As a player pressing A on the button.
+            Button hit = Array.Find(UnityEngine.Object.FindObjectsByType<Button>(FindObjectsSortMode.None), b => b.isActiveAndEnabled && LabelOf(b).text == arg);
+            if (hit == null) Console.WriteLine("no button " + arg);
+            else hit.onClick.Invoke();
+            break;
+        case "show":
+            // The open menus as a player sees them, top to bottom.
+            foreach (LayoutGroup menu in UnityEngine.Object.FindObjectsByType<LayoutGroup>(FindObjectsSortMode.None))
+                foreach (Transform item in menu.transform)
+                {
+                    Button b = item.GetComponent<Button>();
+                    if (b == null || !b.isActiveAndEnabled) continue;
+                    LayoutElement size = item.GetComponent<LayoutElement>();
+                    Console.WriteLine(Label(b) + " | font " + LabelOf(b).fontSize + " | colour " + item.GetComponent<Image>().color
+                        + " | scale " + item.localScale + " | height " + (size == null ? "-" : size.preferredHeight.ToString(CultureInfo.InvariantCulture))
+                        + " | up " + Label(b.navigation.selectOnUp) + " | down " + Label(b.navigation.selectOnDown));
+                }
+            break;
         default: Console.WriteLine("unknown command: " + words[0]); break;
     }
 }
+
+static Text LabelOf(Selectable s) { return s.GetComponentsInChildren<Text>(true)[0]; }
+
+static string Label(Selectable s) { return s == null ? "-" : LabelOf(s).text; }

@@ -55,4 +55,44 @@ public class JobTests
         Assert.Contains("[Janus] View pressed: no LobbyManager to invite from", output);
         Assert.Equal(1, Count(output, "[Game] the invite overlay opened for an invite"));
     }
+
+    [Fact]
+    public void InviteButtonIsAddedAboveHostGame()
+    {
+        string output = Run("host;wait 1;show;click INVITE FRIENDS");
+        // Larger than HOST GAME, in its normal looks while HOST GAME shows selected, and chained in.
+        Assert.Contains("PRIVATE LOBBY | font 32 | colour RGBA(0.200, 0.200, 0.300, 1.000) | scale (1.00, 1.00, 1.00) | height - | up - | down INVITE FRIENDS\n"
+            + "INVITE FRIENDS | font 57 | colour RGBA(0.200, 0.200, 0.300, 1.000) | scale (1.00, 1.00, 1.00) | height 108 | up PRIVATE LOBBY | down HOST GAME\n"
+            + "HOST GAME | font 32 | colour RGBA(1.000, 0.800, 0.000, 1.000) | scale (1.10, 1.10, 1.10) | height 60 | up INVITE FRIENDS | down BACK\n"
+            + "BACK | font 32 | colour RGBA(0.200, 0.200, 0.300, 1.000) | scale (1.00, 1.00, 1.00) | height - | up HOST GAME | down -\n", output);
+        Assert.Contains("[Janus] INVITE FRIENDS button: inviting the other players\n[Game] the invite overlay opened for an invite", output);
+        Assert.DoesNotContain("[Game] hosting a game", output);
+    }
+
+    [Fact]
+    public void UiTreeIsDumpedOnceWhenAskedFor()
+    {
+        string output = Run("host;wait 1;back;host;wait 1", "1");
+        Assert.Equal(1, Count(output, "[Janus] UI tree:"));
+        Assert.Contains("HostGame rect=", output);
+        Assert.Contains("text=\"PRIVATE LOBBY\"", output);
+        Assert.DoesNotContain("UI tree", Run("host;wait 1", "yes"));
+    }
+
+    [Fact]
+    public void LabelRulesAndRebuildingOnReopen()
+    {
+        // The casing of HOST GAME's label is followed; tags, case and spacing don't stop it being found.
+        string output = Run("host Host game;wait 1;show;back;host <b>host   GAME</b>;wait 1;show");
+        Assert.Equal(2, Count(output, "[Janus] invite button: added above Host Game"));
+        Assert.Equal(2, Count(output, "\nInvite friends | font 57"));
+    }
+
+    [Fact]
+    public void TwoHostScreensGetNoButton()
+    {
+        string output = Run("host;host;wait 1;show");
+        Assert.Contains("[Janus] invite button: two Host Game buttons, not added", output);
+        Assert.DoesNotContain("INVITE FRIENDS", output);
+    }
 }

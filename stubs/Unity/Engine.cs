@@ -287,7 +287,7 @@ namespace UnityEngine
     public static class Player
     {
         public const float Step = 1f / 60;
-        public static bool focused = true;
+        private static bool focused = true;
 
         // Losing focus while the Input System doesn't ignore it turns the pads off; focus coming
         // back turns them on.
