@@ -288,7 +288,8 @@ internal static class JanusInviteButton
                 try { invite(); } catch (Exception e) { Log("invite failed: " + e); }
             });
 
-            string text = GetText(label);
+            // Rich-text tags are left out, as in Normalize, so their lower-case names don't count.
+            string text = System.Text.RegularExpressions.Regex.Replace(GetText(label), "<[^>]*>", "");
             // The casing of Host Game's label is followed: "HOST GAME" gives "INVITE FRIENDS",
             // "Host game" gives "Invite friends".
             SetText(label, text == text.ToUpperInvariant() ? "INVITE FRIENDS" : "Invite friends");

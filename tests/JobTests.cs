@@ -83,9 +83,10 @@ public class JobTests
     public void LabelRulesAndRebuildingOnReopen()
     {
         // The casing of HOST GAME's label is followed; tags, case and spacing don't stop it being found.
-        string output = Run("host Host game;wait 1;show;back;host <b>host   GAME</b>;wait 1;show");
-        Assert.Equal(2, Count(output, "[Janus] invite button: added above Host Game"));
+        string output = Run("host Host game;wait 1;show;back;host <b>host   GAME</b>;wait 1;show;back;host <b>HOST GAME</b>;wait 1;show");
+        Assert.Equal(3, Count(output, "[Janus] invite button: added above Host Game"));
         Assert.Equal(2, Count(output, "\nInvite friends | font 57"));
+        Assert.Equal(1, Count(output, "\nINVITE FRIENDS | font 57"));
     }
 
     [Fact]
