@@ -288,8 +288,9 @@ internal static class JanusInviteButton
                 try { invite(); } catch (Exception e) { Log("invite failed: " + e); }
             });
 
-            // Rich-text tags are left out, as in Normalize, so their lower-case names don't count.
-            string text = System.Text.RegularExpressions.Regex.Replace(GetText(label), "<[^>]*>", "");
+            // Rich-text tags are left out as Normalize leaves them out (an unclosed one runs to the end),
+            // so their lower-case names don't count.
+            string text = System.Text.RegularExpressions.Regex.Replace(GetText(label), "<[^>]*>?", "");
             // The casing of Host Game's label is followed: "HOST GAME" gives "INVITE FRIENDS",
             // "Host game" gives "Invite friends".
             SetText(label, text == text.ToUpperInvariant() ? "INVITE FRIENDS" : "Invite friends");
