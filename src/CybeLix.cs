@@ -340,12 +340,12 @@ internal static class JanusInviteButton
         // Up to four passes, in case some components can only be removed after others.
         for (int pass = 0; pass < 4; pass++)
         {
-            Component[] state = copy.GetComponentsInChildren<Component>(true);
+            Component[] components = copy.GetComponentsInChildren<Component>(true);
             bool removedAny = false;
             // Walks backwards so later components, which often depend on earlier ones, go first.
-            for (int i = state.Length - 1; i >= 0; i--)
+            for (int i = components.Length - 1; i >= 0; i--)
             {
-                Component c = state[i];
+                Component c = components[i];
                 if (c != null && !Allowed(c))
                 {
                     // DestroyImmediate, because Destroy is deferred and the next pass and the
@@ -457,11 +457,11 @@ internal static class JanusInviteButton
         if (restored == 0) Log("couldn't read Host Game's normal colours (game update?), the copy may look highlighted");
     }
 
-    private static int ResetColors(Component fb, FieldInfo graphicsField, FieldInfo colorsField, Transform host, Transform copy)
+    private static int ResetColors(Component feedback, FieldInfo graphicsField, FieldInfo colorsField, Transform host, Transform copy)
     {
         if (graphicsField == null || colorsField == null) return 0;
-        var graphics = graphicsField.GetValue(fb) as Array;
-        var colors = colorsField.GetValue(fb) as Color[];
+        var graphics = graphicsField.GetValue(feedback) as Array;
+        var colors = colorsField.GetValue(feedback) as Color[];
         // The lengths must match because graphic i takes colour i. A field holding a List instead
         // of an array gives null here and restores nothing.
         if (graphics == null || colors == null || graphics.Length != colors.Length) return 0;
@@ -558,10 +558,10 @@ internal static class JanusInviteButton
         Selectable above = nav.selectOnUp;
         // Navigation is a struct, so this is a copy: the invite button takes Host Game's left and
         // right links too. Every change has to be assigned back to take effect.
-        Navigation up = nav;
-        up.selectOnDown = host;
-        up.selectOnUp = above;
-        copy.navigation = up;
+        Navigation copyNav = nav;
+        copyNav.selectOnDown = host;
+        copyNav.selectOnUp = above;
+        copy.navigation = copyNav;
 
         nav.selectOnUp = copy;
         host.navigation = nav;
@@ -569,11 +569,11 @@ internal static class JanusInviteButton
         // The button above, if it led down to Host Game, now leads down to the copy.
         if (above != null)
         {
-            Navigation u = above.navigation;
-            if (u.mode == Navigation.Mode.Explicit && u.selectOnDown == host)
+            Navigation aboveNav = above.navigation;
+            if (aboveNav.mode == Navigation.Mode.Explicit && aboveNav.selectOnDown == host)
             {
-                u.selectOnDown = copy;
-                above.navigation = u;
+                aboveNav.selectOnDown = copy;
+                above.navigation = aboveNav;
             }
         }
     }
