@@ -422,7 +422,7 @@ internal static class JanusInviteButton
     }
 
     // ────────────────────────────────────────────────────────────────────────
-    // Normal colours and all
+    // Normal colours and scale
     // ────────────────────────────────────────────────────────────────────────
 
     /// <summary>Puts the copy's parts back to the base colours the host button's feedback
