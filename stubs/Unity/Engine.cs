@@ -289,19 +289,24 @@ namespace UnityEngine
         public const float Step = 1f / 60;
         private static bool focused = true;
 
+        private static bool IgnoresFocus
+        {
+            get { return InputSystem.InputSystem.settings.backgroundBehavior == InputSettings.BackgroundBehavior.IgnoreFocus; }
+        }
+
         // Losing focus while the Input System doesn't ignore it turns the pads off; focus coming
         // back turns them on.
         public static void SetFocus(bool on)
         {
             focused = on;
-            if (on || InputSystem.InputSystem.settings.backgroundBehavior != InputSettings.BackgroundBehavior.IgnoreFocus)
+            if (on || !IgnoresFocus)
                 foreach (Gamepad pad in Gamepad.all) pad.enabled = on;
         }
 
         // A press that the Input System wouldn't see is lost.
         public static void PressView(Gamepad pad)
         {
-            if (pad.enabled && (focused || InputSystem.InputSystem.settings.backgroundBehavior == InputSettings.BackgroundBehavior.IgnoreFocus))
+            if (pad.enabled && (focused || IgnoresFocus))
                 pad.selectButton.pressed = true;
         }
 
